@@ -10,11 +10,11 @@ RunAndShow();
 for (string line; (line = Console.ReadLine()) != null;)
 {
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-    int n = words.Length > 1 && int.TryParse(words[1], out int number) && number > 0 ? number : 1;
     if (words.Length == 0)
     {
         continue;
     }
+    int n = words.Length > 1 && int.TryParse(words[1], out int number) && number > 0 ? number : 1;
     if (!scene.Click(words[0], n))
     {
         Console.WriteLine($"No clickable button '{line.Trim()}' on this screen.");

@@ -1,6 +1,7 @@
 // Stand-in for ink's runtime (namespace Ink.Runtime), not ink itself: only the members that src calls.
 // It plays the plainest subset of ink's source: content lines, choices ("* text") each followed by its
 // branch, and gathers ("-", alone or before a line) where the branches meet again. Indentation means nothing.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -45,9 +46,8 @@ namespace Ink.Runtime
             Choice choice = currentChoices[index];
             echo = choice.text;
             position = choice.line + 1;
-            for (blockEnd = position; blockEnd < lines.Length && !lines[blockEnd].StartsWith('-'); blockEnd++)
-            {
-            }
+            int gather = Array.FindIndex(lines, position, line => line.StartsWith('-'));
+            blockEnd = gather < 0 ? lines.Length : gather;
             Settle();
         }
 
