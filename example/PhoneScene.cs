@@ -14,7 +14,8 @@ using UnityEngine.UI;
 
 public class PhoneScene
 {
-    public readonly Transform canvas, statusBar, messages, answers, feed;
+    public readonly Transform canvas, statusBar, messages, answers;
+    public readonly RectTransform feed;
     public readonly CanvasGroup home, whatsapp, instagram, ebook;
     public readonly RectTransform chat, sendBar, replyPanel;
     public readonly ScrollRect scroll;
@@ -71,11 +72,11 @@ public class PhoneScene
         Transform prefabs = new GameObject("Prefabs").transform;
         Wire(ui, "fadeImage", fade, "avatarImage", avatar, "homeCg", home, "whatsappCg", whatsapp,
             "instagramCg", instagram, "ebookCg", ebook, "messagePreview", preview, "stateText", state, "hourText", hour,
-            "messageYouPrefab", TextMessage(prefabs, "MessageYou"), "messageOtherPrefab", TextMessage(prefabs, "MessageOther"),
-            "messagesYouImagePrefab", PictureMessage(prefabs, "PictureYou"), "messageOtherPrefabImage", PictureMessage(prefabs, "PictureOther"),
-            "answerPrefab", AnswerPrefab(prefabs), "photoPrefab", PostPrefab(prefabs), "messageCallPrefab", MissedCallPrefab(prefabs),
-            "parentMessages", messages, "parentAnswers", answers, "parentImages", feed, "messagesContent", messages.GetComponent<RectTransform>(),
-            "messagesPanel", chat, "messagesSendPanel", sendBar, "messagesSendBigPanel", replyPanel, "imagesContent", feed.GetComponent<RectTransform>());
+            "messageYouPrefab", Prefab<TextMeshProUGUI>(prefabs, "MessageYou", "Body", "Date"), "messageOtherPrefab", Prefab<TextMeshProUGUI>(prefabs, "MessageOther", "Body", "Date"),
+            "messagesYouImagePrefab", Prefab<Image>(prefabs, "PictureYou", "Send"), "messageOtherPrefabImage", Prefab<Image>(prefabs, "PictureOther", "Send"),
+            "answerPrefab", AnswerPrefab(prefabs), "photoPrefab", PostPrefab(prefabs), "messageCallPrefab", Prefab<TextMeshProUGUI>(prefabs, "MissedCall", "Body"),
+            "parentMessages", messages, "parentAnswers", answers, "parentImages", feed, "messagesContent", messages,
+            "messagesPanel", chat, "messagesSendPanel", sendBar, "messagesSendBigPanel", replyPanel, "imagesContent", feed);
 
         // A blank placeholder sprite for every picture the story names.
         sprites = Regex.Matches(story, @"^[\s*-]*(.+)\.png", RegexOptions.Multiline).Select(match => match.Groups[1].Value)
@@ -160,27 +161,16 @@ public class PhoneScene
         }
     }
 
-    static GameObject TextMessage(Transform prefabs, string name)
+    // A prefab root with one child of type T for each name.
+    static GameObject Prefab<T>(Transform prefabs, string name, params string[] children) where T : Component
     {
-        RectTransform message = Add<RectTransform>(prefabs, name);
-        message.sizeDelta = new Vector2(700, 100);
-        Add<TextMeshProUGUI>(message, "Body");
-        Add<TextMeshProUGUI>(message, "Date");
-        return message.gameObject;
-    }
-
-    static GameObject PictureMessage(Transform prefabs, string name)
-    {
-        Transform message = Add<RectTransform>(prefabs, name);
-        Add<Image>(message, "Send");
-        return message.gameObject;
-    }
-
-    static GameObject MissedCallPrefab(Transform prefabs)
-    {
-        Transform message = Add<RectTransform>(prefabs, "MissedCall");
-        Add<TextMeshProUGUI>(message, "Body");
-        return message.gameObject;
+        RectTransform root = Add<RectTransform>(prefabs, name);
+        root.sizeDelta = new Vector2(700, 100);
+        foreach (string child in children)
+        {
+            Add<T>(root, child);
+        }
+        return root.gameObject;
     }
 
     static GameObject AnswerPrefab(Transform prefabs)

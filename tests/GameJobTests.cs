@@ -162,7 +162,7 @@ public class GameJobTests
             .Select(p => string.Join("|", p.avatar.name, p.userName, p.image.name, p.userName, p.commentText, p.likeText));
         Assert.Equal(expected, Children(scene.feed, post => string.Join("|", post.GetChild(0).GetComponent<Image>().sprite.name,
             Text(post, "userName"), post.GetChild(2).GetComponent<Image>().sprite.name, Text(post, "downUser"), Text(post, "comment"), Text(post, "like"))));
-        Assert.Equal(6 * 1330, scene.feed.GetComponent<RectTransform>().sizeDelta.y);
+        Assert.Equal(6 * 1330, scene.feed.sizeDelta.y);
     }
 
     [Fact]
