@@ -112,6 +112,7 @@ public class UIController : Singleton<UIController>
     {
         FadeInstagram();
         FadeWhatsapp();
+        FadeEbook();
         ShowHome();
 
         // The screen goes black over fadeTime, holds for fadeTime, then clears in half that time.

@@ -130,12 +130,14 @@ public class GameJobTests
         }
     }
 
-    [Fact]
-    public void NewLinesAddTheDaysMissedCallsButThe25thAndFadeThroughBlackToHome()
+    [Theory]
+    [InlineData("whatsapp")]
+    [InlineData("ebook")]
+    public void NewLinesAddTheDaysMissedCallsButThe25thAndFadeThroughBlackToHome(string app)
     {
         var scene = new PhoneScene(string.Concat(Enumerable.Repeat("new\n", 9)) + "* Vale20:59");
         PlayerLoop.Frame();
-        Assert.True(scene.Click("whatsapp"));
+        Assert.True(scene.Click(app));
         float darkest = 0;
         for (int frame = 0; frame < 6 / Time.deltaTime; frame++)
         {
@@ -146,7 +148,8 @@ public class GameJobTests
 
         Assert.Equal(1, darkest);
         Assert.Equal(0, scene.fade.color.a);
-        Assert.Equal((1, 0), (scene.home.alpha, scene.whatsapp.alpha));
+        Assert.Equal((1, 0, 0), (scene.home.alpha, scene.whatsapp.alpha, scene.ebook.alpha));
+        Assert.False(scene.ebook.interactable);
         string[] days = { "18", "19", "20", "21", "22", "23", "24", "26" };
         Assert.Equal(string.Join("|", days.Select(day => "MissedCall:" + day + " de Noviembre de 2018")), Chat(scene));
     }
