@@ -57,12 +57,12 @@ public class GameController : Singleton<GameController>
             // instead of text.
             if (new Regex(@"(.*).png").IsMatch(actualChoice.text))
             {
-                string whatToEnds = new Regex(@"(.*).png").Match(actualChoice.text).Captures[0].Value;
+                string pictureMatch = new Regex(@"(.*).png").Match(actualChoice.text).Captures[0].Value;
                 // The match minus its last four characters is used as a case-insensitive pattern
                 // against sprite names. The first matching sprite is sent, and if no sprite
                 // matches this throws.
-                Regex otherReg = new Regex(whatToEnds.Substring(0, whatToEnds.Length - 4), RegexOptions.IgnoreCase);
-                Sprite foundSprite = sprites.Where(sprite => otherReg.IsMatch(sprite.name)).ToArray()[0];
+                Regex spriteNameRegex = new Regex(pictureMatch.Substring(0, pictureMatch.Length - 4), RegexOptions.IgnoreCase);
+                Sprite foundSprite = sprites.Where(sprite => spriteNameRegex.IsMatch(sprite.name)).ToArray()[0];
                 Singleton<UIController>.Instance.InstantiateMessageYou(foundSprite);
             }
             else
@@ -96,10 +96,10 @@ public class GameController : Singleton<GameController>
             if (new Regex(@"(.*).png").IsMatch(text) && !justAnswered)
             {
             Singleton<UIController>.Instance.SetStateText("en línea");
-                string whatToEnds = new Regex(@"(.*).png").Match(text).Captures[0].Value;
-                Debug.Log(whatToEnds);
-                Regex otherReg = new Regex(whatToEnds.Substring(0, whatToEnds.Length - 4), RegexOptions.IgnoreCase);
-                Sprite foundSprite = sprites.Where(sprite => otherReg.IsMatch(sprite.name)).ToArray()[0];
+                string pictureMatch = new Regex(@"(.*).png").Match(text).Captures[0].Value;
+                Debug.Log(pictureMatch);
+                Regex spriteNameRegex = new Regex(pictureMatch.Substring(0, pictureMatch.Length - 4), RegexOptions.IgnoreCase);
+                Sprite foundSprite = sprites.Where(sprite => spriteNameRegex.IsMatch(sprite.name)).ToArray()[0];
                 Singleton<UIController>.Instance.InstantiateMessageOther(foundSprite);
                 notificationSound.Play();
             }

@@ -17,14 +17,14 @@ public class InstagramPhoto : MonoBehaviour
         Image avatarImage = transform.RecursiveFindChildByRegex("avatar").GetComponent<Image>();
         TextMeshProUGUI userName = transform.RecursiveFindChildByRegex("userName").GetComponent<TextMeshProUGUI>();
         Image mainImage = transform.RecursiveFindChildByRegex("main").GetComponent<Image>();
-        TextMeshProUGUI userNameDowm = transform.RecursiveFindChildByRegex("downUser").GetComponent<TextMeshProUGUI>();
+        TextMeshProUGUI userNameDown = transform.RecursiveFindChildByRegex("downUser").GetComponent<TextMeshProUGUI>();
         TextMeshProUGUI commentText = transform.RecursiveFindChildByRegex("comment").GetComponent<TextMeshProUGUI>();
         TextMeshProUGUI likeText = transform.RecursiveFindChildByRegex("like").GetComponent<TextMeshProUGUI>();
 
         avatarImage.sprite = data.avatar;
         userName.text = data.userName;
         // The same user name appears in the header and beside the caption.
-        userNameDowm.text = data.userName;
+        userNameDown.text = data.userName;
         mainImage.sprite = data.image;
         commentText.text = data.commentText;
         likeText.text = data.likeText;
