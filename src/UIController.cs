@@ -7,10 +7,10 @@ using DG.Tweening;
 public class UIController : Singleton<UIController>
 {
     [SerializeField]
-    private UnityEngine.UI.Image fadeImage;
+    private Image fadeImage;
     
     [SerializeField]
-    private UnityEngine.UI.Image avatarImage;
+    private Image avatarImage;
 
     [SerializeField]
     private CanvasGroup homeCg;
@@ -205,7 +205,7 @@ public class UIController : Singleton<UIController>
     public void InstantiateMessageYou(Sprite sprite)
     {
         GameObject message = Instantiate(messagesYouImagePrefab, parentMessages);
-       var messageImage = message.transform.RecursiveFindChildByRegex("Send").GetComponentInChildren<Image>();
+        var messageImage = message.transform.RecursiveFindChildByRegex("Send").GetComponentInChildren<Image>();
         messageImage.sprite = sprite;
         messagesContent.sizeDelta = new Vector2(messagesContent.sizeDelta.x, messagesContent.sizeDelta.y + 520);
     }
