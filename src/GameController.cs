@@ -95,7 +95,7 @@ public class GameController : Singleton<GameController>
             int time = 0;
             if (new Regex(@"(.*).png").IsMatch(text) && !justAnswered)
             {
-            Singleton<UIController>.Instance.SetStateText("en línea");
+                Singleton<UIController>.Instance.SetStateText("en línea");
                 string pictureMatch = new Regex(@"(.*).png").Match(text).Captures[0].Value;
                 Debug.Log(pictureMatch);
                 Regex spriteNameRegex = new Regex(pictureMatch.Substring(0, pictureMatch.Length - 4), RegexOptions.IgnoreCase);
@@ -105,7 +105,7 @@ public class GameController : Singleton<GameController>
             }
             else if (int.TryParse(text, out time))
             {
-            Singleton<UIController>.Instance.SetStateText("escribiendo...");
+                Singleton<UIController>.Instance.SetStateText("escribiendo...");
                 // For example, a line "3" shows "escribiendo..." for three seconds before the next
                 // line.
                 yield return new WaitForSeconds(time);
@@ -113,9 +113,10 @@ public class GameController : Singleton<GameController>
             else if (new Regex(@"new", RegexOptions.IgnoreCase).IsMatch(text))
             {
 
+                yield return new WaitForSeconds(2.0f);
                 // Day 25 gets no missed-call entry. Every other day adds one, labelled with the
                 // current day number, before the number advances.
-                yield return new WaitForSeconds(2.0f); if (numberDay != 25)
+                if (numberDay != 25)
                 {
                     Singleton<UIController>.Instance.InstantiateLostCallMessage(numberDay.ToString() + " de Noviembre de 2018");
                 }
@@ -131,7 +132,7 @@ public class GameController : Singleton<GameController>
             }
             else if (new Regex(@"block", RegexOptions.IgnoreCase).IsMatch(text))
             {
-            Singleton<UIController>.Instance.SetStateText(string.Empty);
+                Singleton<UIController>.Instance.SetStateText(string.Empty);
                 
                 // Blocking clears the status text and swaps in the placeholder avatar.
                 Singleton<UIController>.Instance.ChangeAvatarImage(placeholderAvatar);
@@ -143,7 +144,7 @@ public class GameController : Singleton<GameController>
 
             else
             {
-            Singleton<UIController>.Instance.SetStateText("en línea");
+                Singleton<UIController>.Instance.SetStateText("en línea");
                 if (justAnswered)
                 {
                     actualChoice = null;
