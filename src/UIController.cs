@@ -110,10 +110,7 @@ public class UIController : Singleton<UIController>
 
     public void FadeOutAndIn() 
     {
-        FadeInstagram();
-        FadeWhatsapp();
-        FadeEbook();
-        ShowHome();
+        OnHomeButton();
 
         // The screen goes black over fadeTime, holds for fadeTime, then clears in half that time.
         // With 1.2 that is 1.2 s, 1.2 s and 0.6 s. The home screen fades in underneath while the
